@@ -103,10 +103,9 @@ namespace ToStdCpp
                     content, cInclude,
                     (m) =>
                     {
-                        // Every ".h" in the matched text is replaced, not only the extension, so a
-                        // path like "a.hh" or "x.h/y.h" in the same include line also gets each
-                        // ".h" turned into ".hpp".
-                        return m.Value.Replace(".h", ".hpp");
+                        // Only a ".h" that ends a name (followed by a quote, space or ">") is
+                        // replaced, so "my.header.h" or "x.h/y.h" keep their other ".h".
+                        return Regex.Replace(m.Value, "\\.h(?=[\" >])", ".hpp");
                     });
             }
             catch (RegexMatchTimeoutException)
