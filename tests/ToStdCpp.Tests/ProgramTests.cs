@@ -8,14 +8,20 @@ namespace ToStdCpp.Tests
     // Console.SetError is process-wide, so every test that runs Main stays in this one class.
     public class ProgramTests
     {
-        private readonly string root = Directory.CreateTempSubdirectory("tostdcpp").FullName;
+        private readonly string root, src, dst;
 
-        private string Write(string path, string text)
+        public ProgramTests()
+        {
+            root = Directory.CreateTempSubdirectory("tostdcpp").FullName;
+            src = Path.Combine(root, "src");
+            dst = Path.Combine(root, "dst");
+        }
+
+        private void Write(string path, string text)
         {
             var full = Path.Combine(root, path);
             Directory.CreateDirectory(Path.GetDirectoryName(full));
             File.WriteAllText(full, text);
-            return full;
         }
 
         private static string Run(params string[] args)
@@ -38,7 +44,6 @@ namespace ToStdCpp.Tests
             Write("src/b.h", "int b;");
             Write("src/sub/c.cc", "#include \"../b.h\"");
             Write("src/notes.txt", "text");
-            string src = Path.Combine(root, "src"), dst = Path.Combine(root, "dst");
 
             Assert.Equal("", Run("-s", src, "-d", dst, "-l", language));
 
@@ -56,7 +61,6 @@ namespace ToStdCpp.Tests
             Write("src/a.h", "#include \"x.h\"");
             Write("src/sub/notes.txt", "new");
             Write("dst/sub/notes.txt", "old");
-            string src = Path.Combine(root, "src"), dst = Path.Combine(root, "dst");
 
             Assert.Equal("", Run("-s", src, "-d", dst, "-l", "c"));
 
@@ -68,7 +72,6 @@ namespace ToStdCpp.Tests
         public void CommandMistakesAreReportedAndNothingIsWritten()
         {
             Write("src/a.c", "");
-            string src = Path.Combine(root, "src"), dst = Path.Combine(root, "dst");
 
             Assert.StartsWith("Missing command [-l] language: Cpp or C!", Run("-s", src, "-d", dst));
             Assert.StartsWith("Source directory [", Run("-s", Path.Combine(root, "none"), "-d", dst, "-l", "c"));
@@ -81,8 +84,7 @@ namespace ToStdCpp.Tests
         {
             Write("src/a.c", "");
             Write("src/b.h", "int b;");
-            Directory.CreateDirectory(Path.Combine(root, "dst", "a.c"));
-            string src = Path.Combine(root, "src"), dst = Path.Combine(root, "dst");
+            Directory.CreateDirectory(Path.Combine(dst, "a.c"));
 
             Assert.StartsWith("File [" + Path.Combine(src, "a.c") + "] conversion failed!", Run("-s", src, "-d", dst, "-l", "cpp"));
             Assert.Equal("int b;", File.ReadAllText(Path.Combine(dst, "b.hpp")));
