@@ -97,22 +97,14 @@ namespace ToStdCpp
         /// <returns>The modified content.</returns>
         static string C2Cpp(string content)
         {
-            try
-            {
-                content = Regex.Replace(
-                    content, cInclude,
-                    (m) =>
-                    {
-                        // Only a ".h" that ends a name (followed by a quote, space or ">") is
-                        // replaced, so "my.header.h" or "x.h/y.h" keep their other ".h".
-                        return Regex.Replace(m.Value, "\\.h(?=[\" >])", ".hpp");
-                    });
-            }
-            catch (RegexMatchTimeoutException)
-            {
-                throw;
-            }
-            return content;
+            return Regex.Replace(
+                content, cInclude,
+                (m) =>
+                {
+                    // Only a ".h" that ends a name (followed by a quote, space or ">") is
+                    // replaced, so "my.header.h" or "x.h/y.h" keep their other ".h".
+                    return Regex.Replace(m.Value, "\\.h(?=[\" >])", ".hpp");
+                });
         }
 
         static void Main(string[] args)
