@@ -68,10 +68,7 @@ namespace ToStdCpp
 
                     try
                     {
-                        string content = C2Cpp(
-                            File.ReadAllText(file)
-                        );
-                        File.WriteAllText(dstFile, content);
+                        File.WriteAllText(dstFile, C2Cpp(File.ReadAllText(file)));
                     }
                     catch (Exception ex)
                     {
@@ -91,7 +88,7 @@ namespace ToStdCpp
         }
 
         /// <summary>
-        /// Like the #include \"xxx.h\" change the included file extensions to .hpp
+        /// Like the #include "xxx.h", change the included file extensions to .hpp
         /// </summary>
         /// <param name="content">The content of the source file.</param>
         /// <returns>The modified content.</returns>
